@@ -329,18 +329,16 @@ public class Field : MonoBehaviour
         if (FertilizedCells > 0)
         {
 
-            // Fertilized cells map to the harvest sprite with the srezalkaBotvi tool here, while
-            // CalculateCurrentState maps the same count to botvaSprite.
-            spriteRenderer.sprite = harviestSprite;
-            spriteRendererMark.sprite = harviestSprite;
+            spriteRenderer.sprite = botvaSprite;
+            spriteRendererMark.sprite = botvaSprite;
             fieldRequiresInstrument = TraktorInstrumentType.srezalkaBotvi;
             return;
         }
         if (BotvaCells > 0)
         {
 
-            spriteRenderer.sprite = botvaSprite;
-            spriteRendererMark.sprite = botvaSprite;
+            spriteRenderer.sprite = harviestSprite;
+            spriteRendererMark.sprite = harviestSprite;
             fieldRequiresInstrument = TraktorInstrumentType.Harvester;
             return;
         }

@@ -402,12 +402,11 @@ public class FieldsController : MonoBehaviour
     }
 
     /// <summary>
-    /// Fertilizing consumes load, yet a change is reported only for positive counts, so the default
-    /// -1 does not report one.
+    /// Like Seeded, a field change is reported for negative counts, the consuming case.
     /// </summary>
     public void Fertilized(int count = -1)
     {
-        if (FieldChangedByVehicle != null && count > 0)
+        if (FieldChangedByVehicle != null && count < 0)
         {
             FieldChangedByVehicle(type);
         }
@@ -441,7 +440,7 @@ public class FieldsController : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike Fertilized, a field change is reported for negative counts, the consuming case.
+    /// A field change is reported for negative counts, the consuming case.
     /// </summary>
     public void Seeded(int count = -1)
     {

@@ -53,6 +53,63 @@ public class PlayerTrailer
     }
 }
 
+[Serializable]
+public class PlayerCar
+{
+    public CarType type;
+    public int price;
+    public bool bought;
+    public bool current;
+    public float tankVolume;
+    public float durability;
+    public readonly float maxTankVolume;
+    public readonly float maxDurability;
+    private int _capacity;
+    private int _maxCapacity;
+
+    public PlayerCar(CarType type, int price, bool bought, float tankVolume, float durability, int capacity)
+    {
+        this.type = type;
+        this.price = price;
+        this.bought = bought;
+        this.tankVolume = tankVolume;
+        this.durability = durability;
+        maxTankVolume = tankVolume;
+        maxDurability = durability;
+        _capacity = capacity;
+        current = false;
+    }
+
+    /// <summary>
+    /// The grain the car carries.
+    /// </summary>
+    public int Capacity
+    {
+        get
+        {
+            return _capacity;
+        }
+
+        set
+        {
+            _capacity = value;
+        }
+    }
+
+    public int MaxCapacity
+    {
+        get
+        {
+            return _maxCapacity;
+        }
+
+        set
+        {
+            _maxCapacity = value;
+        }
+    }
+}
+
 public class PlayerData : MonoBehaviour
 {
     public static PlayerData instance;
@@ -447,6 +504,8 @@ public class PlayerData : MonoBehaviour
                 {
                     Fuel = GetCurrentCar().tankVolume;
                     Durability = GetCurrentCar().durability;
+                    MaxFuel = playerCar.maxTankVolume;
+                    MaxDurability = playerCar.maxDurability;
                 }
 
                 if (SceneManager.GetActiveScene().name == "game" && GameRegime == GameRegime.Free && GameManager.instance != null && dataToLoad.carPositions != null)
