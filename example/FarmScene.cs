@@ -446,7 +446,7 @@ public static class FarmScene
 		var ropeScript = rope.AddComponent<Rope>();
 		ropeScript.startPosition = tractor.Find("TrailerConnectionPoint");
 		ropeScript.endPosition = car.transform;
-		var player = Make("FirstPersonController", active: false).AddComponent<FirstPersonControllerGUI>();
+		var player = Make("FirstPersonController", Make("Walker").transform, active: false).AddComponent<FirstPersonControllerGUI>();
 		player.playerCanvas = Make("PlayerCanvas", canvas, active: false);
 		player.joystick = Make("Joystick", player.playerCanvas.transform).AddComponent<Image>();
 		player.lookImage = Make("LookImage", player.playerCanvas.transform).AddComponent<Image>();
