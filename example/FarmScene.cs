@@ -27,7 +27,6 @@ public static class FarmScene
 	public static Commands Load(GameRegime regime, int level)
 	{
 		PlayerData.GameRegime = regime;
-		PlayerData.missionLevel = level;
 		SceneManager.LoadScene("game");
 
 		var gameManager = Make("GameManager").AddComponent<GameManager>();
@@ -75,10 +74,9 @@ public static class FarmScene
 			TraktorInstrumentType.srezalkaBotvi, TraktorInstrumentType.Harvester, TraktorInstrumentType.Bandit750_Container
 		};
 		fieldsController.instrumentTransforms = names.Select((n, i) => MakeImplement(n, types[i], 20 + 10 * i)).ToArray();
-		fieldsController.capacityText = MakeText("CapacityText", common.transform);
-		Set(fields.AddComponent<PlowController>());
-		Set(fields.AddComponent<SeederController>());
-		Set(fields.AddComponent<FertilizerController>());
+		SetButtonSprites(fields.AddComponent<PlowController>());
+		SetButtonSprites(fields.AddComponent<SeederController>());
+		SetButtonSprites(fields.AddComponent<FertilizerController>());
 		gameManager.fieldsController = fieldsController;
 
 		var cell = MakeCell();
@@ -109,7 +107,7 @@ public static class FarmScene
 	}
 
 	/// <summary>The work and drive sprites of an implement's button.</summary>
-	static void Set(MonoBehaviour controller)
+	static void SetButtonSprites(MonoBehaviour controller)
 	{
 		Set(Set(controller, "workState", new Sprite("work")), "driveState", new Sprite("drive"));
 	}

@@ -121,8 +121,7 @@ public class GameManager : MonoBehaviour
 	private void SetInteractionButton(Button button, bool active, string text, UnityAction onClick, bool interactable, bool hideOnClick)
 	{
 		button.gameObject.SetActive(active);
-		if (active)
-			button.GetComponentInChildren<Text>().text = text;
+		button.GetComponentInChildren<Text>(true).text = text;
 		button.interactable = interactable;
 		button.onClick.RemoveAllListeners();
 		if (onClick != null)

@@ -156,7 +156,7 @@ namespace UnityEngine
 
 		public T[] GetComponents<T>() => owner.components.OfType<T>().ToArray();
 
-		public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
+		public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
 	}
 
 	public class Behaviour : Component
@@ -255,14 +255,14 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-		public T GetComponentInChildren<T>()
+		public T GetComponentInChildren<T>(bool includeInactive = false)
 		{
-			if (!activeInHierarchy)
+			if (!includeInactive && !activeInHierarchy)
 			{
 				return default;
 			}
 			var own = GetComponent<T>();
-			return own != null ? own : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
+			return own != null ? own : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>(includeInactive)).FirstOrDefault(c => c != null);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag) =>
