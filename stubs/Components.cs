@@ -166,9 +166,11 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool isPlaying { get; private set; }
 
-		public void Play() => isPlaying = true;
+		/// <summary>There is no audio device: the clip and loop flag only say what would play.</summary>
+		public void Play()
+		{
+		}
 	}
 
 	/// <summary>Art is a named blank placeholder.</summary>

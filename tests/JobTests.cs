@@ -351,8 +351,11 @@ public class JobTests
 		Assert.True(arrow.gameObject.activeSelf);
 		Assert.Equal(60, arrow.eulerAngles.x, 3);
 		Assert.Equal(System.Math.Atan2(100, -40) * 180 / System.Math.PI, arrow.eulerAngles.y, 2);
+		GameManager.instance.taskController.StopUseArrow();
 		GameManager.instance.freeRideTaskController.CurrentTask = null;
 		game.Run("wait 0.1");
+		Assert.True(arrow.gameObject.activeSelf);
+		GameManager.instance.taskController.UseArrow();
 		Assert.False(arrow.gameObject.activeSelf);
 	}
 }

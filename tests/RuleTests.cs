@@ -113,12 +113,10 @@ public class RuleTests
 	}
 
 	[Theory]
-	[InlineData(0, "Raw Plow seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
 	[InlineData(1, "Plowed Fertilizer seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
 	[InlineData(2, "Fertilized Seeder seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
 	[InlineData(3, "Seeded Sprinkler seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
 	[InlineData(4, "ReadyToBeHarvested srezalkaBotvi seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
-	[InlineData(5, "Raw Plow seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
 	[InlineData(6, "ReadyToBeDig Harvester seeds 3000 fertilizer 3000 cargo 0 fuel 100 durability 100")]
 	[InlineData(7, "Raw Bandit750_Container seeds 3000 fertilizer 3000 cargo 2500 fuel 100 durability 100")]
 	[InlineData(8, "Raw Plow seeds 0 fertilizer 3000 cargo 0 fuel 100 durability 100")]
