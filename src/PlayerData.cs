@@ -64,8 +64,6 @@ public class PlayerCar
     public float durability;
     public readonly float maxTankVolume;
     public readonly float maxDurability;
-    private int _capacity;
-    private int _maxCapacity;
 
     public PlayerCar(CarType type, int price, bool bought, float tankVolume, float durability, int capacity)
     {
@@ -76,38 +74,16 @@ public class PlayerCar
         this.durability = durability;
         maxTankVolume = tankVolume;
         maxDurability = durability;
-        _capacity = capacity;
+        Capacity = capacity;
         current = false;
     }
 
     /// <summary>
     /// The grain the car carries.
     /// </summary>
-    public int Capacity
-    {
-        get
-        {
-            return _capacity;
-        }
+    public int Capacity { get; set; }
 
-        set
-        {
-            _capacity = value;
-        }
-    }
-
-    public int MaxCapacity
-    {
-        get
-        {
-            return _maxCapacity;
-        }
-
-        set
-        {
-            _maxCapacity = value;
-        }
-    }
+    public int MaxCapacity { get; set; }
 }
 
 public class PlayerData : MonoBehaviour

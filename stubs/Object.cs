@@ -28,22 +28,8 @@ namespace UnityEngine
 
 		public override int GetHashCode() => base.GetHashCode();
 
-		public static void Destroy(Object obj)
-		{
-			if (obj is GameObject go)
-			{
-				PlayerLoop.Destroy(go);
-			}
-			else if (obj is Component c)
-			{
-				if (c is MonoBehaviour mb)
-				{
-					PlayerLoop.Deactivate(mb);
-				}
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
-			}
-		}
+		/// <summary>Destroys a game object with its children (the scripts destroy no single component).</summary>
+		public static void Destroy(Object obj) => PlayerLoop.Destroy((GameObject)obj);
 
 		public static void DontDestroyOnLoad(Object target)
 		{

@@ -43,6 +43,8 @@ static class Farm
 
 	public static FieldState[] Cells(Field field) => field.fieldCells.Cast<FieldCell>().Select(c => c.cellInfo.state).Distinct().ToArray();
 
+	public static int Count(FieldState state) => Field.fieldCells.Cast<FieldCell>().Count(c => c.cellInfo.state == state);
+
 	/// <summary>Drives to an implement's hitch point, facing as it does, and hitches it.</summary>
 	public static void Hitch(this Commands game, string implement)
 	{
@@ -50,6 +52,13 @@ static class Farm
 		game.Run($"move {x} -5");
 		game.Run($"move {x} 3");
 		game.Run("click PlugButton");
+	}
+
+	/// <summary>Drives into the worker's zone, from the south.</summary>
+	public static void MeetWorker(this Commands game)
+	{
+		game.Run("move -20 30");
+		game.Run("move -20 38");
 	}
 
 	/// <summary>Drives the hitched implement over the field named Field, along its length.</summary>

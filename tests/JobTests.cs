@@ -256,8 +256,7 @@ public class JobTests
 	{
 		var game = Farm.Start();
 
-		game.Run("move -20 30");
-		game.Run("move -20 38");
+		game.MeetWorker();
 		Assert.Equal("Plow ", Farm.Text("WorkerDialogText1"));
 		Assert.Equal(0, Time.timeScale);
 		game.Run("click AcceptButton");
@@ -275,8 +274,7 @@ public class JobTests
 	{
 		var game = Farm.Start();
 		var folder = Application.persistentDataPath;
-		game.Run("move -20 30");
-		game.Run("move -20 38");
+		game.MeetWorker();
 		game.Run("click AcceptButton");
 		game.Run("wait 12");
 		game.Run("click OkButton");

@@ -24,7 +24,7 @@ public class RuleTests
 		game.Hitch("Plow");
 		game.Run("move -1 25");
 		game.Run("move -1 38");
-		Assert.Equal(5, field.fieldCells.Cast<FieldCell>().Count(c => c.cellInfo.state == FieldState.Plowed));
+		Assert.Equal(5, Farm.Count(FieldState.Plowed));
 		Assert.Equal(TraktorInstrumentType.Plow, field.fieldRequiresInstrument);
 		game.Run("move -1 55");
 		Assert.Equal(TraktorInstrumentType.Seeder, field.fieldRequiresInstrument);
@@ -59,7 +59,7 @@ public class RuleTests
 		game.Hitch("Fertilizer");
 		game.Run("click FertilizeButton");
 		game.WorkField();
-		Assert.Equal(10, Farm.Field.fieldCells.Cast<FieldCell>().Count(c => c.cellInfo.state == FieldState.Fertilized));
+		Assert.Equal(10, Farm.Count(FieldState.Fertilized));
 		Assert.Equal("0%", Farm.Text("FertilizerPercentage"));
 		Assert.Equal("Your fertilizer machine is empty. Buy some fertilizers.", Farm.Text("PopupText"));
 
@@ -69,7 +69,7 @@ public class RuleTests
 		game.Hitch("Harvester");
 		GameManager.instance.currentPlayerCarInfo.MaxCapacity = 5;
 		game.WorkField();
-		Assert.Equal(20, Farm.Field.fieldCells.Cast<FieldCell>().Count(c => c.cellInfo.state == FieldState.ReadyToBeDig));
+		Assert.Equal(20, Farm.Count(FieldState.ReadyToBeDig));
 		Assert.Equal("Your harvester is Full", Farm.Text("PopupText"));
 	}
 
@@ -208,8 +208,7 @@ public class RuleTests
 	{
 		var game = Farm.Start();
 		GameManager.instance.fieldsController.SetFieldRequirement(TraktorInstrumentType.Harvester);
-		game.Run("move -20 30");
-		game.Run("move -20 38");
+		game.MeetWorker();
 		Assert.Equal("Harvest the crop ", Farm.Text("WorkerDialogText1"));
 		game.Run("click AcceptButton");
 		game.Run("wait 12");
@@ -220,8 +219,7 @@ public class RuleTests
 
 		game = Farm.Start();
 		GameManager.instance.fieldsController.SetFieldRequirement(TraktorInstrumentType.Fertilizer);
-		game.Run("move -20 30");
-		game.Run("move -20 38");
+		game.MeetWorker();
 		game.Run("click DenyButton");
 		Assert.False(Farm.Shown("WorkerDialog"));
 		Assert.Equal(1, Time.timeScale);
@@ -235,8 +233,7 @@ public class RuleTests
 
 		game = Farm.Start();
 		PlayerData.Gold = 50;
-		game.Run("move -20 30");
-		game.Run("move -20 38");
+		game.MeetWorker();
 		Assert.Equal("AcceptButton is not interactable", game.Run("click AcceptButton"));
 		Assert.True(Farm.Shown("MoneyMessage"));
 	}
