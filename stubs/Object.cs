@@ -31,11 +31,7 @@ namespace UnityEngine
 		/// <summary>Destroys a game object with its children (the scripts destroy no single component).</summary>
 		public static void Destroy(Object obj) => PlayerLoop.Destroy((GameObject)obj);
 
-		public static void DontDestroyOnLoad(Object target)
-		{
-			var go = target as GameObject ?? ((Component)target).gameObject;
-			go.transform.root.gameObject.keepOnLoad = true;
-		}
+		public static void DontDestroyOnLoad(Object target) => ((GameObject)target).transform.root.gameObject.keepOnLoad = true;
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
@@ -134,7 +130,7 @@ namespace UnityEngine
 
 		public string tag { get => owner.tag; set => owner.tag = value; }
 
-		internal override bool IsDestroyed => destroyed || owner.destroyed;
+		internal override bool IsDestroyed => owner.destroyed;
 
 		public bool CompareTag(string tag) => owner.CompareTag(tag);
 
