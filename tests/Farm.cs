@@ -54,6 +54,14 @@ static class Farm
 		game.Run("click PlugButton");
 	}
 
+	/// <summary>Drives into a service point from the lane north of their row; says what the last move answered.</summary>
+	public static string Visit(this Commands game, string point)
+	{
+		var x = Find(point).transform.position.x;
+		game.Run($"move {x} -20");
+		return game.Run($"move {x} -40");
+	}
+
 	/// <summary>Drives into the worker's zone, from the south.</summary>
 	public static void MeetWorker(this Commands game)
 	{

@@ -157,25 +157,21 @@ public class JobTests
 		var game = Farm.Start();
 		var music = AudioManager.instance.backgroundSource;
 
-		game.Run("move -40 -20");
-		game.Run("move -40 -40");
+		game.Visit("Garage");
 		Assert.Equal("You can’t buy any vehicles right now", Farm.Text("PopupText"));
 		game.Run("move -40 -20");
-		game.Run("move -20 -20");
-		game.Run("move -20 -40");
+		game.Visit("Shop");
 		Assert.Equal("You don’t have any trailer.", Farm.Text("PopupText"));
 		Assert.False(Farm.Shown("ShopWindow"));
 
 		game.Run("move -20 -20");
-		game.Run("move 20 -20");
-		game.Run("move 20 -40");
+		game.Visit("Train");
 		Assert.Equal("industrial_zones", music.clip.name);
 		game.Run("move 20 -20");
 		Assert.Equal("farm", music.clip.name);
 
 		game.Run("menu PlayerData Make fuel tank empty");
-		game.Run("move -80 -20");
-		game.Run("move -80 -40");
+		game.Visit("Refilling");
 		Assert.Equal("Clicked FuelButton", game.Run("click FuelButton"));
 		Assert.Equal(100, PlayerData.Fuel);
 		Assert.Equal(330, PlayerData.Gold);
@@ -190,8 +186,7 @@ public class JobTests
 		seeder.Capacity = 0;
 
 		game.Hitch("ContainerTrailer");
-		game.Run("move -20 -20");
-		Assert.StartsWith("The game is paused", game.Run("move -20 -40"));
+		Assert.StartsWith("The game is paused", game.Visit("Shop"));
 		Assert.True(Farm.Shown("ShopWindow"));
 		game.Run("click BuySeedsButton");
 		game.Run("click BuyFertilizerButton");
@@ -205,8 +200,7 @@ public class JobTests
 		Assert.Equal(1, Time.timeScale);
 
 		game.Run("move -20 -20");
-		game.Run("move 0 -20");
-		game.Run("move 0 -40");
+		game.Visit("Home");
 		Assert.False(Farm.Shown("SeedsCargo") || Farm.Shown("FertilizerCargo"));
 		Assert.Equal(1, GameManager.instance.taskController.DeliveredToHomeStore);
 	}

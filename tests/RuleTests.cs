@@ -245,16 +245,14 @@ public class RuleTests
 		Assert.True(Farm.Find("Repairing").transform.Find("Highlight").gameObject.activeSelf);
 		Assert.False(Farm.Find("Refilling").transform.Find("Highlight").gameObject.activeSelf);
 		game.Run("wait 1");
-		game.Run("move -60 -20");
-		game.Run("move -60 -40");
+		game.Visit("Repairing");
 		game.Run("click RepairButton");
 		Assert.Equal(100, PlayerData.Durability);
 		Assert.Equal(2000 - CarInteraction.repairValue + 100, PlayerData.Gold);
 
 		game = Farm.Start();
 		PlayerData.Fuel = 85;
-		game.Run("move -80 -20");
-		game.Run("move -80 -40");
+		game.Visit("Refilling");
 		Assert.Equal("You don't need to refill", Farm.Text("PopupText"));
 		game.Run("move -80 -20");
 		PlayerData.Fuel = 70;
@@ -276,8 +274,7 @@ public class RuleTests
 		Assert.Equal(100, PlayerData.MaxFuel);
 		Assert.Equal(100, PlayerData.MaxDurability);
 		game.Run("menu PlayerData Make fuel tank empty");
-		game.Run("move -80 -20");
-		game.Run("move -80 -40");
+		game.Visit("Refilling");
 		Assert.True(Farm.Shown("FuelButton"));
 	}
 
