@@ -36,11 +36,15 @@ public class ContainerFillerInstrument : MonoBehaviour
 			if (!locker)
 			{
 				locker = true;
-				GameManager.instance.fieldsController.Harvested(Agriculture.Wheat,-1);
+				bool fits = container.ContainerCapacity < container.MaxCapacity;
+				if (fits)
+				{
+					GameManager.instance.fieldsController.Harvested(Agriculture.Wheat,-1);
+				}
 				// Goes through the capacity setter, which refuses values above the maximum.
 				container.ContainerCapacity++;
 				StartCoroutine(UnlockCoroutine());
-				if(GameManager.instance.taskController)
+				if(fits && GameManager.instance.taskController)
 				{
 					GameManager.instance.taskController.LoadedInContainer++;
 				}

@@ -262,6 +262,7 @@ public class Field : MonoBehaviour
         else
         {
             SetUpField(tempField);
+            PlayerData.instance.fieldInfos[PlayerData.instance.fieldInfos.IndexOf(tempField)] = fieldInfo;
         }
         // Zero cells (collider smaller than one step) makes every threshold 0, so the first
         // counter write of 0 during setup would not occur, but no action counter could ever
@@ -374,6 +375,10 @@ public class Field : MonoBehaviour
             case TraktorInstrumentType.Harvester:
                 spriteRenderer.sprite = harviestSprite;
                 spriteRendererMark.sprite = harviestSprite;
+                break;
+            case TraktorInstrumentType.srezalkaBotvi:
+                spriteRenderer.sprite = botvaSprite;
+                spriteRendererMark.sprite = botvaSprite;
                 break;
             default:
                 spriteRenderer.sprite = plowSprite;

@@ -81,7 +81,7 @@ public class FieldCell : MonoBehaviour
                     ChooseSeed(fieldRef.fieldInfo.type);
                 plantedSeed.SetActive(true);
                 groundWet.SetActive(true);
-                // Restored ready cells show at half size, not the full size GrowPlant reaches.
+                // Restored ready cells show at half size; GrowPlant then sets the full size it reaches.
                 plantedSeed.transform.localScale = Vector3.one / 2;
                 break;
             case FieldState.ReadyToBeDig:
@@ -246,5 +246,6 @@ public class FieldCell : MonoBehaviour
             yield return wfs;
         }
         ChangeStateTo(FieldState.ReadyToBeHarvested);
+        plantedSeed.transform.localScale = Vector3.one;
     }
 }

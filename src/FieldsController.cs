@@ -129,7 +129,7 @@ public class FieldsController : MonoBehaviour
 
     /// <summary>
     /// ChangeInstrument may call this again before Unity does, so every step here must tolerate
-    /// running twice; a second run adds the button listener again.
+    /// running twice.
     /// </summary>
     private void Awake()
     {
@@ -206,6 +206,7 @@ public class FieldsController : MonoBehaviour
     #region Trailers Logic
     private void ButtonUnplugInstrumentLogic()
     {
+        plugUnplugInstrument.onClick.RemoveListener(UnplugOrPlugInstrument);
         plugUnplugInstrument.onClick.AddListener(UnplugOrPlugInstrument);
     }
 

@@ -266,6 +266,11 @@ public class PlayerData : MonoBehaviour
         if(!PlayerPrefs.HasKey("GoldCurrent"))
         {
             LoadDefault();
+            // Story and campaign progress is kept in the binary file alone.
+            if (File.Exists(Application.persistentDataPath + savePath))
+            {
+                LoadBinaryFile();
+            }
             return;
         }
         if ((GameRegime == global::GameRegime.Free && SceneManager.GetActiveScene().name == "game") || SceneManager.GetActiveScene().name == "menu")
@@ -423,8 +428,8 @@ public class PlayerData : MonoBehaviour
 
             if (carPositions != null && carPositions.Length > 0)
             {
-                dataToSave.carPositions = new Vector3Serializer[GameManager.instance.cars.Length];
-                dataToSave.carRotations = new QuaternionSerializer[GameManager.instance.cars.Length];
+                dataToSave.carPositions = new Vector3Serializer[playerCars.Length];
+                dataToSave.carRotations = new QuaternionSerializer[playerCars.Length];
 
                 for (int i = 0; i < playerCars.Length; i++)
                 {
@@ -474,6 +479,8 @@ public class PlayerData : MonoBehaviour
                 
                 playerTrailers = dataToLoad.trailers;
                 fieldInfos = dataToLoad.fields;
+                carPositions = dataToLoad.carPositions;
+                carRotations = dataToLoad.carRotations;
 
                 var playerCar = GetCurrentCar();
                 if (playerCar != null)

@@ -94,6 +94,7 @@ public class Shop : MonoBehaviour
     {
         var fertilizerTrailer = PlayerData.instance.playerTrailers.FirstOrDefault(i => i.type == TraktorInstrumentType.Fertilizer);
         int fertilizerPrice = GetPrice(Products.Fertilizer);
+        if (PlayerData.Gold < fertilizerPrice) return;
         PlayerData.Gold -= fertilizerPrice;
         fertilizerTrailer.Capacity = fertilizerTrailer.MaxCapacity;
 
@@ -107,6 +108,7 @@ public class Shop : MonoBehaviour
     void BuySeeds()
     {
         int seedsPrice = GetPrice(Products.Seeds);
+        if (PlayerData.Gold < seedsPrice) return;
         PlayerData.Gold -= seedsPrice;
 
         foreach (var trailer in PlayerData.instance.playerTrailers)

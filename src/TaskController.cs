@@ -208,11 +208,11 @@ public class TaskController : MonoBehaviour
     Coroutine arrowRoutine;
 
     /// <summary>
-    /// Overwrites the player's gold with 2000 rather than adding to it.
+    /// Adds 2000 to the player's gold.
     /// </summary>
     void GetSomeMoreGold()
     {
-        PlayerData.Gold = 2000;   
+        PlayerData.Gold += 2000;   
     }
 
     /// <summary>
@@ -224,8 +224,7 @@ public class TaskController : MonoBehaviour
         if (PlayerData.GameRegime == GameRegime.Free)
             return;
 
-        // Runs one second after Init, so the gold set here replaces whatever gold the player had
-        // at that moment.
+        // Runs one second after Init.
         Invoke("GetSomeMoreGold", 1f);
         SetMission(PlayerData.missionLevel);
         // The arrow loop only starts when the task has a target point and a non-zero radius,
@@ -567,12 +566,12 @@ public class TaskController : MonoBehaviour
             correct_zone = false;
         }
         // On the first career mission before the tutorial is done, the mission text waits until
-        // the tutorial completes. The subscription is added each time this branch runs and is
-        // never removed.
+        // the tutorial completes. The subscription replaces the one an earlier load of the mission
+        // made.
         if (PlayerData.missionLevel == 1 && PlayerData.tutorialCompleted == 0
             && PlayerData.GameRegime == GameRegime.CareerRegime)
         {
-            PlayerData.TutorialComplitedEvent += () =>
+            PlayerData.TutorialComplitedEvent = () =>
             {
                 // The description holds a literal backslash followed by n, and this turns it into
                 // a real line break.
@@ -623,9 +622,7 @@ public class TaskController : MonoBehaviour
 
     void OnDrawGizmos()
     {
-        // The Color components are clamped to the 0 to 1 range, so these values give an opaque
-        // red.
-        Gizmos.color = new Color(255, 0, 0, 128);
+        Gizmos.color = new Color(1, 0, 0, 0.5f);
         Gizmos.DrawSphere(transform.position, currentTask.radius);
     }
 

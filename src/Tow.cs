@@ -17,10 +17,8 @@ public class Tow : MonoBehaviour {
 
     void OnTriggerExit(Collider other)
     {
-        if (other.tag == "CarToEvacuate")
+        if (other.tag == "CarToEvacuate" && other.gameObject == carToEvacuate)
         {
-            // Any car leaving the trigger clears the reference, even if a different car is still
-            // inside.
             carToEvacuate = null;
         }
     }

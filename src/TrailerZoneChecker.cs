@@ -54,19 +54,18 @@ public class TrailerZoneChecker : MonoBehaviour
 
     private void FieldsController_TrailerUnpluged()
     {
-        // _sr is null when trailerSprite is unset, and this line would then throw.
         if ((_fieldsRef.Length > 0 && 
             _firstField.fieldRequiresInstrument == _instrument.type && PlayerData.missionLevel < 10) || PlayerData.GameRegime == GameRegime.Free)
         {
             _highlightObj.SetActive(true);
-            _sr.enabled = true;
+            if (_sr != null) _sr.enabled = true;
         }
     }
 
     private void FieldsController_TrailerPluged()
     {
         _highlightObj.SetActive(false);
-        _sr.enabled = false;
+        if (_sr != null) _sr.enabled = false;
     }
 
     /// <summary>

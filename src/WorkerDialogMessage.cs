@@ -31,6 +31,7 @@ public class WorkerDialogMessage : MonoBehaviour
 		}
 		else
 		{
+			image1.gameObject.SetActive (true);
 			image1.overrideSprite = icon1;
 			}
 

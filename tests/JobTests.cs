@@ -23,7 +23,7 @@ public class JobTests
 		Assert.True(GameManager.instance.currentPlayerCarInfo.current);
 		Assert.Equal(400, PlayerData.Gold);
 		game.Run("wait 1.1");
-		Assert.Equal(2000, PlayerData.Gold);
+		Assert.Equal(2400, PlayerData.Gold);
 	}
 
 	[Fact]
@@ -61,6 +61,7 @@ public class JobTests
 		Assert.Equal(TraktorInstrumentType.Fertilizer, field.fieldRequiresInstrument);
 		game.Run("wait 42");
 		Assert.Equal(new[] { FieldState.ReadyToBeHarvested }, Farm.Cells(field));
+		Assert.Equal(1, field.fieldCells[0, 0].wheatGrass.transform.localScale.y);
 
 		game.Run("click PlugButton");
 		game.Hitch("HaulmCutter");
@@ -80,6 +81,12 @@ public class JobTests
 	public void HitchingNeedsTheTractorNearAndFacingTheImplement()
 	{
 		var game = Farm.Start(GameRegime.CampaignMode, 1);
+		var bareChecker = new GameObject("BareChecker");
+		bareChecker.transform.SetParent(Farm.Find("Fertilizer").transform);
+		new GameObject("HighlightTrailer").transform.SetParent(bareChecker.transform);
+		bareChecker.AddComponent<TrailerZoneChecker>();
+		game.Run("wait 0.2");
+		Assert.True(bareChecker.transform.Find("HighlightTrailer").gameObject.activeSelf);
 
 		Assert.True(Farm.Find("Fertilizer").transform.Find("ZoneChecker/HighlightTrailer").gameObject.activeSelf);
 		Assert.False(Farm.Find("Plow").transform.Find("ZoneChecker/HighlightTrailer").gameObject.activeSelf);
@@ -203,6 +210,14 @@ public class JobTests
 		game.Visit("Home");
 		Assert.False(Farm.Shown("SeedsCargo") || Farm.Shown("FertilizerCargo"));
 		Assert.Equal(1, GameManager.instance.taskController.DeliveredToHomeStore);
+
+		seeder.Capacity = 0;
+		PlayerData.Gold = 50;
+		game.Visit("Shop");
+		game.Run("click BuySeedsButton");
+		game.Run("click BuyFertilizerButton");
+		Assert.Equal(50, PlayerData.Gold);
+		Assert.Equal(0, seeder.Capacity);
 	}
 
 	[Fact]
@@ -241,7 +256,7 @@ public class JobTests
 		game.WorkField();
 		Assert.True(Farm.Shown("WinScreen"));
 		Assert.Equal("+100", Farm.Text("RewardText"));
-		Assert.Equal(2100, PlayerData.Gold);
+		Assert.Equal(2500, PlayerData.Gold);
 		Assert.False(Farm.Shown("CommonGUI"));
 	}
 
@@ -261,6 +276,11 @@ public class JobTests
 		Assert.Equal("Worker has plowed the field ", Farm.Text("WorkerFinishDialogText1"));
 		game.Run("click OkButton");
 		Assert.Equal(1, Time.timeScale);
+
+		var message = Farm.Find<WorkerDialogMessage>("WorkerDialogMessage");
+		message.ShowMessage("", "", "", () => { }, () => { }, true, true);
+		message.ShowMessage("", "", "", () => { }, () => { }, true, true, new Sprite("plow"));
+		Assert.True(Farm.Shown("WorkerDialogIcon"));
 	}
 
 	[Fact]
@@ -281,6 +301,10 @@ public class JobTests
 		Assert.Equal(TraktorInstrumentType.Seeder, Farm.Field.fieldRequiresInstrument);
 		Assert.Equal("(10.0, 0.0, 10.0)", Farm.Find("HeadTracktor").transform.position.ToString());
 		Assert.Equal(10, PlayerData.instance.playerTrailers.Length);
+
+		Farm.Start(GameRegime.Story, folder: folder).Run("quit");
+		Farm.Start(folder: folder);
+		Assert.Equal("(10.0, 0.0, 10.0)", Farm.Find("HeadTracktor").transform.position.ToString());
 	}
 
 	[Fact]

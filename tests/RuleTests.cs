@@ -47,6 +47,7 @@ public class RuleTests
 		Assert.Equal("harvest", field2.transform.Find("MapMark").GetComponent<SpriteRenderer>().sprite.name);
 		Assert.Equal(TraktorInstrumentType.Harvester, field2.fieldRequiresInstrument);
 		Assert.False(field2.marker.activeSelf);
+		Assert.Contains(Farm.Field.fieldInfo, PlayerData.instance.fieldInfos);
 	}
 
 	[Fact]
@@ -177,9 +178,10 @@ public class RuleTests
 			Assert.Equal(2, ((GameData)new BinaryFormatter().Deserialize(file)).highestLevel);
 		}
 
-		Farm.Start(GameRegime.CampaignMode, 0);
+		Farm.Start(GameRegime.CampaignMode, 0, Application.persistentDataPath);
+		Assert.Equal(2, PlayerData.highestLevel);
 		Tasks.CompleteMission();
-		Assert.Equal(1, PlayerData.highestLevel);
+		Assert.Equal(2, PlayerData.highestLevel);
 		PlayerData.missionLevel = PlayerData.highestLevel = 30;
 		Tasks.CompleteMission();
 		Assert.Equal(30, PlayerData.highestLevel);
@@ -248,7 +250,7 @@ public class RuleTests
 		game.Visit("Repairing");
 		game.Run("click RepairButton");
 		Assert.Equal(100, PlayerData.Durability);
-		Assert.Equal(2000 - CarInteraction.repairValue + 100, PlayerData.Gold);
+		Assert.Equal(2400 - CarInteraction.repairValue + 100, PlayerData.Gold);
 
 		game = Farm.Start();
 		PlayerData.Fuel = 85;
@@ -276,6 +278,24 @@ public class RuleTests
 		game.Run("menu PlayerData Make fuel tank empty");
 		game.Visit("Refilling");
 		Assert.True(Farm.Shown("FuelButton"));
+	}
+
+	[Fact]
+	public void FullTrailerTakesNoGrainFromTheHarvester()
+	{
+		var game = Farm.Start();
+		var car = GameManager.instance.currentPlayerCarInfo;
+		Trailer(TraktorInstrumentType.Bandit750_Container).Capacity = 2990;
+
+		game.Hitch("Harvester");
+		car.Capacity = 25;
+		game.Run("move 74 -5");
+		game.Run("move 74 3");
+		game.Run("wait 10");
+		Assert.Equal(15, car.Capacity);
+		Assert.Equal(3000, Farm.Find<CargoContainer>("Cargo").ContainerCapacity);
+		Assert.Equal(10, Tasks.LoadedInContainer);
+		Assert.Equal("Trailer is full!", Farm.Text("PopupText"));
 	}
 
 	[Fact]
