@@ -36,7 +36,6 @@ public class CarInteraction : MonoBehaviour
 		if (PlayerData.GameRegime == GameRegime.CampaignMode)
 		{
 			GameObject highlight = transform.Find("Highlight").gameObject;
-			Transform trHighlight = highlight.transform;
 
 			ItemType actionReq = GameManager.instance.taskController.currentTask.actionRequired;
 			switch (carStat)
@@ -44,7 +43,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Refilling:
 					if (actionReq == ItemType.Refuel)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{
@@ -55,7 +54,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Repairing:
 					if (actionReq == ItemType.Repaired)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{
@@ -70,7 +69,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Shop:
 					if (actionReq == ItemType.SeedsBought || actionReq == ItemType.FertilizerBought)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{
@@ -81,7 +80,7 @@ public class CarInteraction : MonoBehaviour
 				case CarEvents.Home:
 					if (actionReq == ItemType.DeliveredToHomeStore)
 					{
-						trHighlight.gameObject.SetActive(true);
+						highlight.SetActive(true);
 					}
 					else
 					{

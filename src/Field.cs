@@ -383,7 +383,7 @@ public class Field : MonoBehaviour
             default:
                 spriteRenderer.sprite = plowSprite;
                 spriteRendererMark.sprite = plowSprite;
-                break; ;
+                break;
         }
     }
     /// <summary>
@@ -500,7 +500,7 @@ public class Field : MonoBehaviour
                 if (!areCellsPresented)
                 {
                     var cellPosition = boxCenter + Vector3.right * fieldInfo.cellStep * i + Vector3.forward * fieldInfo.cellStep * j;
-                    tempCell = Instantiate(cellPrefab, transform.TransformPoint(cellPosition), Quaternion.identity) as GameObject;
+                    tempCell = Instantiate(cellPrefab, transform.TransformPoint(cellPosition), Quaternion.identity);
                     tempCell.name = "cell " + i + " " + j;
                 }
                 else
@@ -563,7 +563,7 @@ public class Field : MonoBehaviour
                 if (!areCellsPresented)
                 {
                     var cellPosition = boxCenter + Vector3.right * fieldInfo.cellStep * i + Vector3.forward * fieldInfo.cellStep * j;
-                    tempCell = Instantiate(cellPrefab, transform.TransformPoint(cellPosition), Quaternion.identity) as GameObject;
+                    tempCell = Instantiate(cellPrefab, transform.TransformPoint(cellPosition), Quaternion.identity);
                     tempCell.name = "cell " + i + " " + j;
 
                 }

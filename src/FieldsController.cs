@@ -159,7 +159,6 @@ public class FieldsController : MonoBehaviour
 
     private void Start()
     {
-        var playerInstrument = GameManager.instance.playerTransform.GetComponentInChildren<TraktorInstrument>();
         TrailerPluged += RenewContainerText;
         //Если игрок садится в комбайн, то назначаем его текущим инструментом.
         GameManager.instance.CarChanged += () =>

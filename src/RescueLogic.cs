@@ -7,7 +7,7 @@ public class RescueLogic : MonoBehaviour
 
     void OnEnable()
     {
-        callButton.interactable = PlayerData.Gold >= 200 ? true : false;
+        callButton.interactable = PlayerData.Gold >= 200;
     }
 
     public void PayForRescue()

@@ -78,10 +78,8 @@ public class Shop : MonoBehaviour
         switch (product)
         {
             case Products.Seeds:
-                var seederTrailer = PlayerData.instance.playerTrailers.FirstOrDefault(i => i.type == TraktorInstrumentType.Seeder || i.type == TraktorInstrumentType.ZGB_Seeder);
                 return 150;
             case Products.Fertilizer:
-                var fertilizerTrailer = PlayerData.instance.playerTrailers.FirstOrDefault(i => i.type == TraktorInstrumentType.Fertilizer);
                 return 100;
             default:
                 break;

@@ -180,7 +180,7 @@ public class WorkerDialog : MonoBehaviour
 		}
 		Debug.Log ("Show!!");
 		// With too little gold the accept button is disabled and the money warning is shown.
-		bool clenActionInteractible = PlayerData.Gold >= oneStepOfWorkPrice ? true : false;
+		bool clenActionInteractible = PlayerData.Gold >= oneStepOfWorkPrice;
 		if (clenActionInteractible)
 		{
 			dialogMessage.ShowMoneyMessage (false);
