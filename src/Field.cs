@@ -477,7 +477,7 @@ public class Field : MonoBehaviour
         var fieldsController = GameManager.instance.fieldsController;
         var terrainY = fieldsController.terrain.transform.position.y;
         // Corner of the collider in local space; cells are laid out from here in positive x and z.
-        var boxCenter = boxCollider.center - boxCollider.size / 2;
+        var boxCorner = boxCollider.center - boxCollider.size / 2;
         int stepCountX = Mathf.FloorToInt(boxCollider.size.x / fieldInfo.cellStep);
         int stepCountZ = Mathf.FloorToInt(boxCollider.size.z / fieldInfo.cellStep);
         fieldCells = new FieldCell[stepCountX, stepCountZ];
@@ -499,7 +499,7 @@ public class Field : MonoBehaviour
                 GameObject tempCell;
                 if (!areCellsPresented)
                 {
-                    var cellPosition = boxCenter + Vector3.right * fieldInfo.cellStep * i + Vector3.forward * fieldInfo.cellStep * j;
+                    var cellPosition = boxCorner + Vector3.right * fieldInfo.cellStep * i + Vector3.forward * fieldInfo.cellStep * j;
                     tempCell = Instantiate(cellPrefab, transform.TransformPoint(cellPosition), Quaternion.identity);
                     tempCell.name = "cell " + i + " " + j;
                 }
@@ -545,7 +545,7 @@ public class Field : MonoBehaviour
         var fieldsController = GameManager.instance.fieldsController;
         var terrainY = fieldsController.terrain.transform.position.y;
 
-        var boxCenter = boxCollider.center - boxCollider.size / 2;
+        var boxCorner = boxCollider.center - boxCollider.size / 2;
         int stepCountX = Mathf.FloorToInt(boxCollider.size.x / fieldInfo.cellStep);
         int stepCountZ = Mathf.FloorToInt(boxCollider.size.z / fieldInfo.cellStep);
         fieldInfo.cells = new FieldCellInformation[stepCountX, stepCountZ];
@@ -562,7 +562,7 @@ public class Field : MonoBehaviour
                 GameObject tempCell;
                 if (!areCellsPresented)
                 {
-                    var cellPosition = boxCenter + Vector3.right * fieldInfo.cellStep * i + Vector3.forward * fieldInfo.cellStep * j;
+                    var cellPosition = boxCorner + Vector3.right * fieldInfo.cellStep * i + Vector3.forward * fieldInfo.cellStep * j;
                     tempCell = Instantiate(cellPrefab, transform.TransformPoint(cellPosition), Quaternion.identity);
                     tempCell.name = "cell " + i + " " + j;
 

@@ -300,9 +300,9 @@ public class FieldsController : MonoBehaviour
         }
     }
 
-    private void TurnAntiSpaceCollider(TraktorInstrument instrument, bool b)
+    private void TurnAntiSpaceCollider(TraktorInstrument instrument, bool enable)
     {
-        instrument.transform.Find("AnitSpaceCollider").GetComponent<BoxCollider>().enabled = b;
+        instrument.transform.Find("AnitSpaceCollider").GetComponent<BoxCollider>().enabled = enable;
     }
 
     private IEnumerator MakeInstrumentNotKinematic(Rigidbody instrumentRigidbody)

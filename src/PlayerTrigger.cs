@@ -15,9 +15,9 @@ public class PlayerTrigger : MonoBehaviour
     {
         foreach (Collider c in triggers)
         {
-            PlayerTriggerPart ptrp = c.gameObject.GetComponent<PlayerTriggerPart>();
-            if (ptrp != null)
-                ptrp.playerTrigger = this;
+            PlayerTriggerPart triggerPart = c.gameObject.GetComponent<PlayerTriggerPart>();
+            if (triggerPart != null)
+                triggerPart.playerTrigger = this;
         }
     }
 

@@ -293,7 +293,7 @@ public class TaskController : MonoBehaviour
         else if (currentTask.actionRequired == ItemType.FertilizerBought)
         {            
             // Fertilizer trailers are emptied so buying fertilizer is the only way forward.
-            StartCoroutine(MakeFertilizerEmpty(0));
+            StartCoroutine(SetFertilizerCount(0));
             StartCoroutine(ChangeFieldStateTo(FieldState.Plowed, TraktorInstrumentType.Bandit750_Container));
             ItemIncremented += delegate(ItemType obj)
             {
@@ -304,7 +304,7 @@ public class TaskController : MonoBehaviour
         }
         else if (currentTask.actionRequired == ItemType.Fertilized)
         {
-            StartCoroutine(MakeFertilizerEmpty(3000));
+            StartCoroutine(SetFertilizerCount(3000));
             StartCoroutine(ChangeFieldStateTo(FieldState.Plowed, TraktorInstrumentType.Fertilizer));
             ItemIncremented += delegate(ItemType obj)
             {
@@ -436,10 +436,9 @@ public class TaskController : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, this sets every Fertilizer trailer to the given capacity: 0 empties them
-    /// and 3000 fills them.
+    /// Sets every Fertilizer trailer to the given capacity: 0 empties them and 3000 fills them.
     /// </summary>
-    private IEnumerator MakeFertilizerEmpty(int capacity)
+    private IEnumerator SetFertilizerCount(int capacity)
     {
         yield return null;
         foreach (var trailer in PlayerData.instance.playerTrailers)

@@ -180,8 +180,8 @@ public class WorkerDialog : MonoBehaviour
 		}
 		Debug.Log ("Show!!");
 		// With too little gold the accept button is disabled and the money warning is shown.
-		bool clenActionInteractible = PlayerData.Gold >= oneStepOfWorkPrice;
-		if (clenActionInteractible)
+		bool acceptInteractable = PlayerData.Gold >= oneStepOfWorkPrice;
+		if (acceptInteractable)
 		{
 			dialogMessage.ShowMoneyMessage (false);
 		}
@@ -216,7 +216,7 @@ public class WorkerDialog : MonoBehaviour
 			DoWork ();
 			GameManager.instance.taskController.IncrementItem(ItemType.WorkerHired, 1);
 		},
-		true, clenActionInteractible, workSprite, null);
+		true, acceptInteractable, workSprite, null);
 		// Blocks re-entry for 3 seconds while the dialog is open; the deny and accept buttons
 		// replace this with 1 and 12 seconds.
 		blockWorker = true;
